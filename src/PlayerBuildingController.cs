@@ -9,7 +9,8 @@ using Unity.Netcode;
 public class PlayerBuildingController : NetworkBehaviour
 {
     /// <summary>
-    /// Set only by the local player's copy, so other players' instances never overwrite it.
+    /// Set only by the local player's copy, or any copy with no network manager, so other players'
+    /// instances never overwrite it.
     /// </summary>
     public static PlayerBuildingController instance;
 
@@ -26,7 +27,7 @@ public class PlayerBuildingController : NetworkBehaviour
 
     void Start()
     {
-        if (IsLocalPlayer)
+        if (IsLocalPlayer || NetworkManager.Singleton == null)
         {
             instance = this;
         }

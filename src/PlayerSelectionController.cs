@@ -47,7 +47,7 @@ public class PlayerSelectionController : NetworkBehaviour
 
     void Start()
     {
-        if (IsLocalPlayer)
+        if (IsLocalPlayer || NetworkManager.Singleton == null)
         {
             instance = this;
         }
@@ -96,8 +96,7 @@ public class PlayerSelectionController : NetworkBehaviour
                 hitPoint = hit.point;
             }
 
-            // Uses hit.point even when the ray missed, which then gives the default point.
-            formations.GhostFormation(hit.point);
+            formations.GhostFormation(hitPoint);
         }
         else if (Input.GetKeyDown(KeyCode.Mouse1) && selectedUnits.Count > 0)
         {
@@ -113,7 +112,7 @@ public class PlayerSelectionController : NetworkBehaviour
             {
                 // Clears attack-move so a plain right click gives a normal move.
                 unit.aMoveInProgress = false;
-                unit.MoveUnitServerRpc(hit.point);
+                unit.MoveUnitServerRpc(hitPoint);
             }
         }
         else if (Input.GetKey(KeyCode.Mouse0) && !Input.GetKey(KeyCode.Mouse1))
@@ -145,6 +144,7 @@ public class PlayerSelectionController : NetworkBehaviour
                     if (selectedBuilding != null)
                     {
                         selectedBuilding.SelectBuilding();
+                        bounds = new Bounds();
                         return;
                     }
                 }

@@ -56,7 +56,7 @@ public class UI_MainMenu : NetworkBehaviour
                 CheckPlayerServerRpc(NetworkManager.Singleton.LocalClientId, SystemInfo.deviceUniqueIdentifier);
                 loop = false;
             }
-            if(current <= 0)
+            else if(current <= 0)
             {
                 connectionTimeoutT.text = string.Format("Connecting to Master Server... failed... retrying in 1.");
                 yield return new WaitForSeconds(1);
@@ -155,6 +155,7 @@ public class UI_MainMenu : NetworkBehaviour
             {
                 Debug.Log(string.Format("{0} ({1}) is banned and was disconnected.", playerData.name, playerData.hwid));
                 PlayerBannedClientRpc(clientRpcParams);
+                NetworkManager.Singleton.DisconnectClient(clientid);
             } else
             {
                 CheckPlayerClientRpc(1, playerData.name, clientRpcParams);

@@ -40,7 +40,6 @@ public struct Vector3
         float m = d.magnitude;
         return m <= maxDistanceDelta ? target : current + d / m * maxDistanceDelta;
     }
-    // Turns current toward target by at most maxRadiansDelta, its length by at most maxMagnitudeDelta.
     public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
     {
         float from = current.magnitude, to = target.magnitude;

@@ -73,6 +73,11 @@ public class NetworkManager : MonoBehaviour
         playerObject.GetComponent<NetworkObject>().SpawnAsPlayerObject(LocalClientId);
     }
 
+    public void DisconnectClient(ulong clientId)
+    {
+        if (clientId == LocalClientId) Shutdown();
+    }
+
     public void Shutdown()
     {
         client?.Close();

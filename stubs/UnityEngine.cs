@@ -318,7 +318,6 @@ public static class Engine
         Input.EndFrame();
     }
 
-    // Destroys every object of the scene.
     public static void Clear()
     {
         foreach (GameObject g in GameObject.scene.ToArray()) Object.Destroy(g);

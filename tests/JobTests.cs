@@ -137,7 +137,9 @@ public class JobTests
     public void BoxSelectsOwnUnitsAndClickSelectsABuilding()
     {
         Assert.Matches("Rifleman 1 .* selected.*\n.*Rifleman 2 .* selected.*\n.*Enemy Rifleman [^s]*\n", Run(InGame + BoxRiflemen));
-        Assert.Contains("Barracks (-10, 0, 0) yaw 90 selected", Run(Place + "mouse 300 300\n" + Click));
+        string screen = Run(Place + "mouse 300 300\n" + Click);
+        Assert.Contains("Barracks (-10, 0, 0) yaw 90 selected", screen);
+        Assert.DoesNotContain("100 selected", screen);
     }
 
     [Fact]
@@ -158,6 +160,7 @@ public class JobTests
     public void MovesAndFormations()
     {
         Assert.Contains("Rifleman 1 (20, 0, 10)", Run(InGame + MoveRiflemen));
+        Assert.Contains("Rifleman 1 (20, 0, 10)", Run("down F1\nmouse 5000 300\ndown Mouse1\nwait 0.1\nup Mouse1\nup F1\nwait 1"));
         Assert.Contains("Formation ghost (-1, 0, -1)\nFormation ghost (1, 0, -1)", Run("mouse 400 300\ndown Mouse0\ndown Mouse1\nwait 0.1"));
         Assert.Matches(@"Rifleman 1 \(-1, 0, -1\).*\n.*Rifleman 2 \(1, 0, -1\)", Run("up Mouse0\nup Mouse1\nwait 5"));
     }
