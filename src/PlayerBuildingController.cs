@@ -50,12 +50,12 @@ public class PlayerBuildingController : NetworkBehaviour
                 rotate = true;
                 // Direction from the current cursor point to the fixed ghost; the extra 180
                 // degrees below makes the ghost face the cursor.
-                Vector3 vectorTesting = buildingGhost.transform.position - PlayerCamera.instance.terrainHitPoint;
-                Quaternion qTesting = Quaternion.LookRotation(Vector3.RotateTowards(transform.forward, vectorTesting, Time.deltaTime * 10000f, 0f));
-                qTesting = qTesting * Quaternion.Euler(0, -180, 0);
+                Vector3 direction = buildingGhost.transform.position - PlayerCamera.instance.terrainHitPoint;
+                Quaternion rotation = Quaternion.LookRotation(Vector3.RotateTowards(transform.forward, direction, Time.deltaTime * 10000f, 0f));
+                rotation = rotation * Quaternion.Euler(0, -180, 0);
                 // Keeps only the y and w parts, leaving a rotation around the vertical axis so the
                 // building stays upright.
-                buildingGhost.transform.rotation = new Quaternion(0f, qTesting.y, 0f, qTesting.w);
+                buildingGhost.transform.rotation = new Quaternion(0f, rotation.y, 0f, rotation.w);
                 // Returning here skips the canPlace reset below while the button is held.
                 return;
             }
