@@ -70,8 +70,7 @@ public class UI_CarryOverHUD : NetworkBehaviour
             if (IsHost) {
                 break;
             }
-            float fps = 0;
-            fps = (int)(1f / Time.unscaledDeltaTime);
+            float fps = (int)(1f / Time.unscaledDeltaTime);
             string color = "";
             if(fps <= 30)
             {

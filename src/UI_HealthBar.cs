@@ -12,7 +12,7 @@ public class UI_HealthBar : MonoBehaviour
     {
         transform.LookAt(transform.position + PlayerCamera.instance.playerCamera.transform.rotation * Vector3.forward, PlayerCamera.instance.playerCamera.transform.rotation * Vector3.up);
         
-        value = (float)unit.health.Value/100f;
+        value = unit.health.Value/100f;
         progressBar.fillAmount = value;
         progressBar.color = GetColor();
     }
