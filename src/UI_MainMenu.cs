@@ -45,7 +45,7 @@ public class UI_MainMenu : NetworkBehaviour
     {
         bool loop = true;
         int maxTime = 10;
-        int current = 10;
+        int current = maxTime;
         while(loop)
         {
             current--;
