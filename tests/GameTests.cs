@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test plays typed lines on a fresh scene and players database. World (x, z) shows at (400 + 10x, 300 + 10z).
-public class JobTests
+public class GameTests
 {
     const string Connect = "server\ncall UI_MainMenu DisclaimerButton\nwait 1.1\n";
     const string InGame = Connect + "type Ann\ncall UI_MainMenu RegsiterPlayer\ngame\nwait 0.2\n";
@@ -18,7 +18,7 @@ public class JobTests
     const string Place = "call UI_ProductionTab PlaceBuilding 0\nmouse 300 300\nwait 0.1\ndown Mouse0\nwait 0.1\nmouse 350 300\nwait 0.1\nup Mouse0\nwait 0.1\n";
     static string me = SystemInfo.deviceUniqueIdentifier;
 
-    public JobTests()
+    public GameTests()
     {
         File.Delete(Path.Combine(Utilities.GetDataDirectory(), "players.db"));
         Program.Menu();
